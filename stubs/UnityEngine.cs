@@ -77,7 +77,7 @@ namespace UnityEngine
         {
             try
             {
-                var bundle = new AssetBundle { name = Path.GetFileNameWithoutExtension(path) };
+                var bundle = new AssetBundle();
                 using (ZipArchive archive = ZipFile.OpenRead(path))
                 {
                     foreach (ZipArchiveEntry entry in archive.Entries)
